@@ -1,0 +1,6 @@
+namespace GardaDex.CoreProcessor
+{
+	class HistorySearcher
+	{
+	}
+}
