@@ -1,7 +1,6 @@
 using GardaDex.CoreProcessor;
 using GardaDex.CoreProcessor.CommonProgram;
-using GardaDex.CoreProcessor.Settings;
-using GardaDex.CoreProcessor.Suggests;
+using static GardaDex.CoreProcessor.Settings;
 using System;
 using System.Windows;
 using LocalResources = GardaDex.ConfiguratorGUI.Resources;

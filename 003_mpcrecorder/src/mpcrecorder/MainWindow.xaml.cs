@@ -1172,11 +1172,11 @@ namespace GardaDex.MainGUI
 		{
 			switch (item.Type)
 			{
-				case ActionOfElement.ActionType.AddOperation:
+				case ActionOfElement.ActionType.Add:
 					return "記録の新規追加";
-				case ActionOfElement.ActionType.RemoveOperation:
+				case ActionOfElement.ActionType.Remove:
 					return "記録の削除";
-				case ActionOfElement.ActionType.EditOperation:
+				case ActionOfElement.ActionType.Edit:
 					return "記録の編集";
 				default:
 					return "不明なデータ";

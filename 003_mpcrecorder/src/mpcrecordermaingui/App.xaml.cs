@@ -4,7 +4,7 @@ using System.Windows;
 using System.IO;
 
 using GardaDex.CoreProcessor;
-using GardaDex.CoreProcessor.Settings;
+using static GardaDex.CoreProcessor.Settings;
 using GardaDex.CoreProcessor.CommonProgram;
 
 using GardaDex.MainGUI.Resources;
