@@ -12,7 +12,7 @@ namespace GardaDex.CoreProcessor
 	{
 
 		private const string SEPARATION_CHAR = "_";
-		private const string DIRECTORY_SEPARATION_CHAR = "\\";
+		private static readonly string DIRECTORY_SEPARATION_CHAR = Path.DirectorySeparatorChar.ToString();
 		private const string ALL_FILE_SEARCH_PATTERN = "*";
 
 		/// <summary>

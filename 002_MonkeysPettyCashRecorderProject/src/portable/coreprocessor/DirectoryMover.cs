@@ -17,8 +17,8 @@ namespace GardaDex.CoreProcessor
 		public static void MoveDirectory(string sourceDir, string destDir)
 		{
 			//ディレクトリ名正則化
-			if (!sourceDir.EndsWith(@"\")) sourceDir += @"\";
-			if (!destDir.EndsWith(@"\")) destDir += @"\";
+			if (!sourceDir.EndsWith(Path.DirectorySeparatorChar.ToString())) sourceDir += Path.DirectorySeparatorChar.ToString();
+			if (!destDir.EndsWith(Path.DirectorySeparatorChar.ToString())) destDir += Path.DirectorySeparatorChar.ToString();
 
 			//なければ
 			if (!Directory.Exists(sourceDir))
@@ -37,7 +37,7 @@ namespace GardaDex.CoreProcessor
 			Queue<string> queue = new Queue<string>(Directory.GetDirectories(sourceDir));
 			while (queue.Count > 0)
 			{
-				string shallBeMoveDir = queue.Dequeue() + @"\";
+				string shallBeMoveDir = queue.Dequeue() + Path.DirectorySeparatorChar.ToString();
 				//アドレスはここから除去する
 				string made = destDir + shallBeMoveDir.Remove(0, sourceDir.Length);
 				Directory.CreateDirectory(made);

@@ -95,7 +95,7 @@ namespace GardaDex.CoreProcessor
 			if (!Directory.Exists(value)) throw new HistoriesFilesDirectoryNotExistException(value);
 			value = Path.GetFullPath(value);
 
-			if (!value.EndsWith(@"\")) value += @"\";
+			if (!value.EndsWith(Path.DirectorySeparatorChar.ToString())) value += Path.DirectorySeparatorChar.ToString();
 
 			//あまったれ表現
 			if (value == HistoriesFilesDirectory)
@@ -130,7 +130,7 @@ namespace GardaDex.CoreProcessor
 				return true;
 			}
 			value = Path.GetFullPath(value);
-			if (!value.EndsWith(@"\")) value += @"\";
+			if (!value.EndsWith(Path.DirectorySeparatorChar.ToString())) value += Path.DirectorySeparatorChar.ToString();
 
 			//あまったれ表現
 			if (value == HistoriesFilesDirectory)
@@ -279,10 +279,10 @@ namespace GardaDex.CoreProcessor
 		public static void GetDefaultValues(string appDirectory, out string HistoriesFilesDirectory, out byte FilesSeparationLength, out byte HistoriesSeparationLength, out byte RecentActionsCount)
 		{
 			//正則化
-			if (!appDirectory.EndsWith(@"\"))
-				appDirectory += @"\";
+			if (!appDirectory.EndsWith(Path.DirectorySeparatorChar.ToString()))
+				appDirectory += Path.DirectorySeparatorChar.ToString();
 
-			appDirectory += @"histories\";
+			appDirectory += "histories" + Path.DirectorySeparatorChar;
 
 			HistoriesFilesDirectory = appDirectory;
 			FilesSeparationLength = NO_SEPARATION_FilesSeparationLength;
