@@ -75,6 +75,7 @@ namespace GardaDex.CoreProcessor.Tests
                 Assert.Equal(new byte[] { 3, 2 }, recorder.GetRecentActions().Select(action => action.ContainedMonthOfElement.Months));
 
                 recorder.AddToHistories(100, "pocket money", 2026, 4, 1, out invalid);
+                Assert.Equal(new byte[] { 4, 3 }, recorder.GetRecentActions().Select(action => action.ContainedMonthOfElement.Months));
                 ActionOfElement[] kept = files.Recorder().GetRecentActions();
                 Assert.Equal(new byte[] { 4, 3 }, kept.Select(action => action.ContainedMonthOfElement.Months));
                 Assert.Equal(ActionOfElement.ActionType.Add, kept[0].Type);
