@@ -17,6 +17,26 @@ namespace GardaDex.CoreProcessor.Tests
         }
 
         [Fact]
+        public void C1_StartsOnlyOnTheRecordersFilesAndShowsTheirSettings()
+        {
+            using (AppFiles files = new AppFiles())
+            {
+                FilesPreparater missing = new FilesPreparater(files.SettingsPath, files.StatesPath, files.SuggestsPath);
+                Assert.False(missing.IsSettingsFileExisted || missing.IsRecentStatesFileExisted || missing.IsSuggestsFileExisted);
+
+                files.Prepare();
+                FilesPreparater existing = new FilesPreparater(files.SettingsPath, files.StatesPath, files.SuggestsPath);
+                Assert.True(existing.IsSettingsFileExisted && existing.IsRecentStatesFileExisted && existing.IsSuggestsFileExisted);
+                SubPresenter configurator = files.Configurator();
+                Assert.Equal(files.HistoriesDirectory, configurator.Settings_HistoriesFilesDirectory);
+                Assert.Equal(new[] { 0, 1, 30 }, new[] { (int)configurator.Settings_FilesSeparationLength, configurator.Settings_HistoriesSeparationLength, configurator.Settings_RecentActionsCount });
+
+                File.WriteAllLines(files.SettingsPath, new[] { files.HistoriesDirectory, "0", "0", "30" });
+                Assert.Throws<Settings.SettingValueInvalidException>(() => files.Configurator());
+            }
+        }
+
+        [Fact]
         public void C2_RecomputeSumsEveryHistoryFileAndRefusesANegativeSum()
         {
             using (AppFiles files = new AppFiles().Prepare())

@@ -147,7 +147,7 @@ namespace GardaDex.CoreProcessor.Tests
         }
 
         [Fact]
-        public void SettingsRefuseAFolderInsideTheCurrentOneAndAHistoriesSeparationOfZero()
+        public void SettingsRefuseAFolderInsideTheCurrentOne()
         {
             this._Files.Prepare();
             string inner = this._Files.HistoriesDirectory + "inner";
@@ -155,9 +155,6 @@ namespace GardaDex.CoreProcessor.Tests
             Settings settings = new Settings(new TextFileSettings(this._Files.SettingsPath));
             bool mayRebuild, mayMoveFiles;
             Assert.Throws<Settings.SettingValueInvalidException>(() => settings.ChangeSettings(inner, 0, 1, 30, out mayRebuild, out mayMoveFiles));
-
-            File.WriteAllLines(this._Files.SettingsPath, new[] { this._Files.HistoriesDirectory, "0", "0", "30" });
-            Assert.Throws<Settings.SettingValueInvalidException>(() => new Settings(new TextFileSettings(this._Files.SettingsPath)));
         }
 
         [Fact]
