@@ -67,7 +67,10 @@ namespace GardaDex.CoreProcessor
 
         public void RecomputeCurrentSaving()
         {
-            this._CurrentNamer = new DateNamedFileManager(this._CurrentSettings.HistoriesFilesDirectory, this._CurrentNamer.Extension, this._CurrentNamer.SeparationLength);
+            this._CurrentNamer = new DateNamedFileManager(
+                this._CurrentSettings.HistoriesFilesDirectory, this._CurrentNamer.Extension,
+                this._CurrentNamer.SeparationLength
+                );
             SubPresenter.RecomputeCurrentSavingWithSaveFrom(
                 this._SavingController,
                 new HistoriesManager(
