@@ -62,7 +62,7 @@ namespace GardaDex.CoreProcessor
                         ushort charReadCount = 0;
                         for (; ; )
                         {
-                            char c = reader.ReadChar();
+                            char c = (char)reader.ReadUInt16(); // UTF-16 の 1 単位ずつ (サロゲートペアも読めるように)
 
                             if (c == BinaryHistoryFileConsts.CAPTION_TERMINATION_CHAR) break;
 
