@@ -87,6 +87,12 @@ namespace GardaDex.CoreProcessor.Tests
                 ActionOfElement[] kept = files.Recorder().GetRecentActions();
                 Assert.Equal(new byte[] { 4, 3 }, kept.Select(action => action.ContainedMonthOfElement.Months));
                 Assert.Equal(ActionOfElement.ActionType.Add, kept[0].Type);
+
+                // with blocks of three months, the action names the record's own month, as a removal does
+                files.Configurator().ChangeSettings(files.HistoriesDirectory, 0, 3, 2);
+                recorder = files.Recorder();
+                recorder.AddToHistories(100, "pocket money", 2026, 12, 1, out invalid);
+                Assert.Equal(12, recorder.GetRecentActions()[0].ContainedMonthOfElement.Months);
             }
         }
 

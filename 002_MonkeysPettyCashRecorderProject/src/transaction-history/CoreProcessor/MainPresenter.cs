@@ -361,7 +361,7 @@ namespace GardaDex.CoreProcessor
 
             this._AddRecentAction(
                 ActionOfElement.ActionType.Add,
-                historyDateBlock.First
+                _ValuesToYearsAndMonths( years, months )
                 );
         }
 
