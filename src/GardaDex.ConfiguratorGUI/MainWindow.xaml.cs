@@ -56,7 +56,7 @@ namespace GardaDex.ConfiguratorGUI
         {
             SettingsPlace_Box_HistoriesFilesDirectory.Text = App.Presenter.Settings_HistoriesFilesDirectory;
 
-            if (App.Presenter.Settings_FilesSeparationLength == 0)
+            if (App.Presenter.Settings_FilesSeparationLength == Settings.NO_SEPARATION_FilesSeparationLength)
             {
                 SettingsPlace_IsSetCheckBox_FilesSeparationLength.IsChecked = false;
                 SetIsEnabled_SettingsPlace_Box_FilesSeparationLength();
@@ -122,7 +122,7 @@ namespace GardaDex.ConfiguratorGUI
             }
             else
             {
-                vFilesSeparationLength = 0;
+                vFilesSeparationLength = Settings.NO_SEPARATION_FilesSeparationLength;
             }
 
             if (byte.TryParse(SettingsPlace_Box_HistoriesSeparationLength.Text, NumberStyles.None, NumberFormatInfo.CurrentInfo, out getByte_HistoriesSeparationLength) &&

@@ -54,8 +54,8 @@ namespace GardaDex.CoreProcessor
                                 Minutes = reader.ReadByte()
                             }
                         };
-                        if (item.Date.Hours == byte.MaxValue) item.Date.Hours = HistoryDate.HOURS_NULL;
-                        if (item.Date.Minutes == byte.MaxValue) item.Date.Minutes = HistoryDate.MINUTES_NULL;
+                        if (item.Date.Hours == BinaryHistoryFileConsts.HOURS_NULL) item.Date.Hours = HistoryDate.HOURS_NULL;
+                        if (item.Date.Minutes == BinaryHistoryFileConsts.MINUTES_NULL) item.Date.Minutes = HistoryDate.MINUTES_NULL;
 
                         // 文字列読み込み処理
                         List<char> captionArray = new List<char>();

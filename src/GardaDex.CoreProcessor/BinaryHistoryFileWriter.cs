@@ -52,8 +52,8 @@ namespace GardaDex.CoreProcessor
                         writer.Write(item.Date.Years);
                         writer.Write(item.Date.Months);
                         writer.Write(item.Date.Days);
-                        writer.Write(item.Date.Hours == HistoryDate.HOURS_NULL ? (byte)byte.MaxValue : item.Date.Hours);
-                        writer.Write(item.Date.Minutes == HistoryDate.MINUTES_NULL ? (byte)byte.MaxValue : item.Date.Minutes);
+                        writer.Write(item.Date.Hours == HistoryDate.HOURS_NULL ? BinaryHistoryFileConsts.HOURS_NULL : item.Date.Hours);
+                        writer.Write(item.Date.Minutes == HistoryDate.MINUTES_NULL ? BinaryHistoryFileConsts.MINUTES_NULL : item.Date.Minutes);
 
                         // 文字列出力処理
                         writer.Write((item.Caption + BinaryHistoryFileConsts.CAPTION_TERMINATION_CHAR).ToCharArray());

@@ -54,13 +54,13 @@ namespace GardaDex.CoreProcessor
             if (date.Days > than.Days) return DateDifference.Newer;
             if (date.Days < than.Days) return DateDifference.Older;
 
-            if (date.Hours == 255 && than.Hours != 255) return DateDifference.Older;
-            if (date.Hours != 255 && than.Hours == 255) return DateDifference.Newer;
+            if (date.Hours == HOURS_NULL && than.Hours != HOURS_NULL) return DateDifference.Older;
+            if (date.Hours != HOURS_NULL && than.Hours == HOURS_NULL) return DateDifference.Newer;
             if (date.Hours > than.Hours) return DateDifference.Newer;
             if (date.Hours < than.Hours) return DateDifference.Older;
 
-            if (date.Minutes == 255 && than.Minutes != 255) return DateDifference.Older;
-            if (date.Minutes != 255 && than.Minutes == 255) return DateDifference.Newer;
+            if (date.Minutes == MINUTES_NULL && than.Minutes != MINUTES_NULL) return DateDifference.Older;
+            if (date.Minutes != MINUTES_NULL && than.Minutes == MINUTES_NULL) return DateDifference.Newer;
             if (date.Minutes > than.Minutes) return DateDifference.Newer;
             if (date.Minutes < than.Minutes) return DateDifference.Older;
 

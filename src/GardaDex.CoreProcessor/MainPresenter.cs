@@ -255,7 +255,7 @@ namespace GardaDex.CoreProcessor
         {
             EditHistory(
                 value, caption, 
-                years, months, days, (byte)0xFF, (byte)0xFF,
+                years, months, days, HistoryDate.HOURS_NULL, HistoryDate.MINUTES_NULL,
                 lFirstYears, lFirstMonths, lLength, index,
                 out savingInvalid
                 );
@@ -317,7 +317,7 @@ namespace GardaDex.CoreProcessor
         {
             EditHistory(
                 value, caption, 
-                years, months, days, (byte)0xFF, (byte)0xFF,
+                years, months, days, HistoryDate.HOURS_NULL, HistoryDate.MINUTES_NULL,
                 lFirstYears, lFirstMonths, lNextYears, lNextMonths,
                 index,
                 out savingInvalid
@@ -332,7 +332,7 @@ namespace GardaDex.CoreProcessor
         {
             this.AddToHistories(
                 value, caption, 
-                years, months, days, (byte)0xFF, (byte)0xFF,
+                years, months, days, HistoryDate.HOURS_NULL, HistoryDate.MINUTES_NULL,
                 out savingInvalid);
         }
         

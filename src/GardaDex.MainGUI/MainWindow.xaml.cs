@@ -1207,16 +1207,16 @@ namespace GardaDex.MainGUI
 		{
 			string   str = item.Date.Years + YEAR_CHARACTERS + item.Date.Months + MONTH_CHARACTERS + item.Date.Days + DAY_CHARACTERS;
 
-			if (item.Date.Hours != byte.MaxValue)
+			if (item.Date.Hours != HistoryDate.HOURS_NULL)
 			{
 				str += WHITESPACE + item.Date.Hours.ToString("00") + HOUR_CHARACTERS;
 
-				if (item.Date.Minutes != byte.MaxValue)
+				if (item.Date.Minutes != HistoryDate.MINUTES_NULL)
 				{
 					str += item.Date.Minutes.ToString("00") + MINUTE_CHARACTERS;
 				}
 			}
-			else if (item.Date.Minutes != byte.MaxValue)
+			else if (item.Date.Minutes != HistoryDate.MINUTES_NULL)
 			{
 				str += WHITESPACE + item.Date.Minutes.ToString("00") + MINUTE_CHARACTERS;
 			}
@@ -1872,7 +1872,7 @@ namespace GardaDex.MainGUI
 				HistoriesScreen_Detail_MonthsBox.Text = item.Date.Months.ToString();
 				HistoriesScreen_Detail_DaysBox.Text = item.Date.Days.ToString();
 
-				if (item.Date.Hours == byte.MaxValue)
+				if (item.Date.Hours == HistoryDate.HOURS_NULL)
 				{
 					HistoriesScreen_Detail_HoursBox.Text = string.Empty;
 				}
@@ -1881,7 +1881,7 @@ namespace GardaDex.MainGUI
 					HistoriesScreen_Detail_HoursBox.Text = item.Date.Hours.ToString();
 				}
 
-				if (item.Date.Minutes == byte.MaxValue)
+				if (item.Date.Minutes == HistoryDate.MINUTES_NULL)
 				{
 					HistoriesScreen_Detail_MinutesBox.Text = string.Empty;
 				}
@@ -1921,7 +1921,7 @@ namespace GardaDex.MainGUI
 		{
 			HistoryElement item = ViewingHistories[(int)((ListViewItem)HistoriesScreen_HistoriesView.SelectedItem).Tag];
 
-			if (item.Date.Hours == byte.MaxValue || item.Date.Minutes == byte.MaxValue)
+			if (item.Date.Hours == HistoryDate.HOURS_NULL || item.Date.Minutes == HistoryDate.MINUTES_NULL)
 			{
 				HistoriesScreen_Edition_SetHoursAndMinutesCheckBox.IsChecked = false;
 			}
@@ -1935,7 +1935,7 @@ namespace GardaDex.MainGUI
 			HistoriesScreen_Edition_MonthsBox.Text = item.Date.Months.ToString();
 			HistoriesScreen_Edition_DaysBox.Text = item.Date.Days.ToString();
 
-			if (item.Date.Hours == byte.MaxValue)
+			if (item.Date.Hours == HistoryDate.HOURS_NULL)
 			{
 				HistoriesScreen_Edition_HoursBox.Text = string.Empty;
 			}
@@ -1944,7 +1944,7 @@ namespace GardaDex.MainGUI
 				HistoriesScreen_Edition_HoursBox.Text = item.Date.Hours.ToString();
 			}
 
-			if (item.Date.Minutes == byte.MaxValue)
+			if (item.Date.Minutes == HistoryDate.MINUTES_NULL)
 			{
 				HistoriesScreen_Edition_MinutesBox.Text = string.Empty;
 			}
