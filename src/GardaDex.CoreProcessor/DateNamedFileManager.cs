@@ -156,14 +156,14 @@ namespace GardaDex.CoreProcessor
 		/// <exception cref="DateNamedFileManager.FilesAndDirectoriesCouldNotCompleteMovingException">ファイルもディレクトリもサニタイズ足り得なかったとき。</exception>
 		public static void RecreateWithMoveBaseDirectory(DateNamedFileManager source, string newDirectory)
 		{
-			bool completed = false;
+			bool notCompleted = false;
 
 			//ファイルを移動し
 			foreach (string fileName in Directory.GetFiles(source.BasePath))
 				if (_CheckFileNameIsHistoryFilesName(fileName, source.Extension))
 					try
 					{ File.Move(fileName, newDirectory + Path.GetFileName(fileName)); }
-					catch (IOException) { completed = true; }
+					catch (IOException) { notCompleted = true; }
 
 			//ディレクトリを
 			foreach (string directory in Directory.GetDirectories(source.BasePath))
@@ -173,10 +173,10 @@ namespace GardaDex.CoreProcessor
 					string[] splited = directory.Split(new[] { DIRECTORY_SEPARATION_CHAR }, StringSplitOptions.RemoveEmptyEntries);
 					try
 					{ DirectoryMover.MoveDirectory(directory + DIRECTORY_SEPARATION_CHAR, newDirectory + splited[splited.Length - 1] + DIRECTORY_SEPARATION_CHAR); }
-					catch (DirectoryMover.DirectoryExistedYetException) { completed = true; }
+					catch (DirectoryMover.DirectoryExistedYetException) { notCompleted = true; }
 				}
 
-			if (completed)
+			if (notCompleted)
 				throw new FilesAndDirectoriesCouldNotCompleteMovingException();
 		}
 		/// <summary>
@@ -292,10 +292,10 @@ namespace GardaDex.CoreProcessor
 		{
 			//splitして最後だけ読んで
 			string[] path_splited = directory.Split(new[] { DIRECTORY_SEPARATION_CHAR }, StringSplitOptions.RemoveEmptyEntries);
-			string dirname_splited = path_splited[path_splited.Length - 1];
+			string dirname = path_splited[path_splited.Length - 1];
 
 			//アンダースコアの個数で篩う
-			string[] splited = dirname_splited.Split(new[] { SEPARATION_CHAR }, StringSplitOptions.None);
+			string[] splited = dirname.Split(new[] { SEPARATION_CHAR }, StringSplitOptions.None);
 			if (splited.Length != 2) return false;
 			return true;
 		}

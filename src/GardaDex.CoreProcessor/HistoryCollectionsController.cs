@@ -69,7 +69,7 @@ namespace GardaDex.CoreProcessor
         /// <summary>
         /// 指定されたインデックスに対応する <see cref="DateBlockedHistoryElements"/> をファイルから取得して格納します(既に格納されている場合は <see cref="InvalidOperationException"/> がスローされます)。
         /// </summary>
-        /// <distinct>必要なファイルが読み込まれていない場合に呼ぶ。</distinct>
+        /// <remarks>必要なファイルが読み込まれていない場合に呼ぶ。</remarks>
         public void Load(int index)
         {
             if (_SeparatedHistories[index] != null)

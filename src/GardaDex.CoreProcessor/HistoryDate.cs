@@ -299,15 +299,15 @@ namespace GardaDex.CoreProcessor
                 Years = value.Date.Years,
                 Months = value.Date.Months
             });
-            uint basisDurationYears = YearsAndMonths.DateToMonths(new YearsAndMonths()
+            uint basisMonths = YearsAndMonths.DateToMonths(new YearsAndMonths()
             {
                 Years = this.Term.First.Years,
                 Months = this.Term.First.Months
             });
-            long target1 = (long)valueMonths - basisDurationYears;
+            long elapsedMonths = (long)valueMonths - basisMonths;
 
-            if (0 <= target1 &&
-                target1 < this.Term.LengthMonths)
+            if (0 <= elapsedMonths &&
+                elapsedMonths < this.Term.LengthMonths)
             {
                 return true; // in range
             }

@@ -5,7 +5,7 @@ using System.Linq;
 namespace GardaDex.CoreProcessor {
     public class RecentActionsController {
         private RecentActionsDataController _Controller;
-        private byte _AcitonsMaxCount;
+        private byte _ActionsMaxCount;
         
         private LinkedList<ActionOfElement> _Actions;
 
@@ -15,18 +15,18 @@ namespace GardaDex.CoreProcessor {
 
         public RecentActionsController(RecentActionsDataController controller, byte actionsMaxCount) {
             this._Controller = controller;
-            this._AcitonsMaxCount = actionsMaxCount;
+            this._ActionsMaxCount = actionsMaxCount;
 
             this._Actions = new LinkedList<ActionOfElement>();
 
             ActionOfElement[] recentActions = this._Controller.LoadActions();
-            for (byte index = 0; index < recentActions.Length && index < this._AcitonsMaxCount ; index = checked((byte)(index + 1))) {
+            for (byte index = 0; index < recentActions.Length && index < this._ActionsMaxCount ; index = checked((byte)(index + 1))) {
                 this._Actions.AddLast(recentActions[index]);
             }
         }
 
         public void AddActionAndSave(ActionOfElement action) {
-            if (this._Actions.Count < this._AcitonsMaxCount) {
+            if (this._Actions.Count < this._ActionsMaxCount) {
                 this._Actions.AddFirst(action);
             } else {
                 this._Actions.AddFirst(action);

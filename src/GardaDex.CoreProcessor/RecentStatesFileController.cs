@@ -134,12 +134,12 @@ namespace GardaDex.CoreProcessor {
         }
 
         private void _CreateNewFileWithWrite() {
-            _CreateNewFileByArgments(this._FilePath, this.CurrentSaving, this._RecentActions);
+            _CreateNewFileByArguments(this._FilePath, this.CurrentSaving, this._RecentActions);
         }
 
         #endregion
 
-        private static void _CreateNewFileByArgments(string filePath, ulong currentSaving, ActionOfElement[] recentActions) {
+        private static void _CreateNewFileByArguments(string filePath, ulong currentSaving, ActionOfElement[] recentActions) {
             using (FileStream stream = File.Open(filePath, FileMode.Create, FileAccess.Write)) {
                 using (BinaryWriter binaryWriter = new BinaryWriter(stream)) {
                     // save currentsaving
@@ -191,10 +191,10 @@ namespace GardaDex.CoreProcessor {
         }
         
         public static void CreateDefaultFile(string filePath) {
-            _CreateNewFileByArgments(filePath, 0, new ActionOfElement[] { });
+            _CreateNewFileByArguments(filePath, 0, new ActionOfElement[] { });
         }
         public static void CreateDefaultFile(string filePath, ulong currentSaving) {
-            _CreateNewFileByArgments(filePath, currentSaving, new ActionOfElement[] { });
+            _CreateNewFileByArguments(filePath, currentSaving, new ActionOfElement[] { });
         }
     }
 }

@@ -78,39 +78,39 @@ namespace GardaDex.MainGUI
 		{
 			FilesPreparater fp = new FilesPreparater(
 				PathValues.Settings_FilesPath, PathValues.RecentStates_FilesPath, PathValues.Suggests_FilesPath);
-			bool cr = false;//caches created or not flag
-			StringBuilder caches = new StringBuilder(MessageBoxsTexts.CreatedFileText);
+			bool created = false;
+			StringBuilder message = new StringBuilder(MessageBoxsTexts.CreatedFileText);
 
 			if (!fp.IsSettingsFileExisted)
 			{
 				fp.CreateNewSettingsFileAndPreparateDefaultState(PathValues.ApplicationDirectory);
-				cr = true;
-				caches.AppendLine();
-				caches.Append(MessageBoxsTexts.CreatedFileOfSettings);
+				created = true;
+				message.AppendLine();
+				message.Append(MessageBoxsTexts.CreatedFileOfSettings);
 			}
 
 			if (!fp.IsRecentStatesFileExisted)
 			{
 				fp.CreateNewRecentStatesFile();
-				cr = true;
-				caches.AppendLine();
-				caches.Append(MessageBoxsTexts.CreatedFileOfRecentStates);
+				created = true;
+				message.AppendLine();
+				message.Append(MessageBoxsTexts.CreatedFileOfRecentStates);
 			}
 
 			if (!fp.IsSuggestsFileExisted)
 			{
 				fp.CreateNewSuggestsFile();
-				cr = true;
-				caches.AppendLine();
-				caches.Append(MessageBoxsTexts.CreatedFileOfSuggests);
+				created = true;
+				message.AppendLine();
+				message.Append(MessageBoxsTexts.CreatedFileOfSuggests);
 			}
 
-			if (cr)
+			if (created)
 			{
-				MessageBox.Show(caches.ToString(), MessageBoxsTexts.Title, MessageBoxButton.OK, MessageBoxImage.Information);
+				MessageBox.Show(message.ToString(), MessageBoxsTexts.Title, MessageBoxButton.OK, MessageBoxImage.Information);
 			}
 
-			return cr;
+			return created;
 		}
 
 		private void Application_DispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
