@@ -25,7 +25,7 @@ namespace GardaDex.CoreProcessor
             decimal sum = 0;
             for (int i = 0; i < _Collections.Count; i++)
                 foreach (var item in _GetItem(i))
-                    sum += (decimal)item.Value;
+                    sum += item.Value;
             return sum;
         }
 

@@ -117,7 +117,7 @@ namespace GardaDex.CoreProcessor
 
         public static YearsAndMonths AddMonths(YearsAndMonths augend, long months)
         {
-            return MonthsToDate(checked((uint)((long)DateToMonths(augend) + months)));
+            return MonthsToDate(checked((uint)(DateToMonths(augend) + months)));
         }
     }
 

@@ -20,7 +20,7 @@ namespace GardaDex.CoreProcessor {
             this._Actions = new LinkedList<ActionOfElement>();
 
             ActionOfElement[] recentActions = this._Controller.LoadActions();
-            for (byte index = 0; index < recentActions.Length && index < this._ActionsMaxCount ; index = checked((byte)(index + 1))) {
+            for (byte index = 0; index < recentActions.Length && index < this._ActionsMaxCount ; index++) {
                 this._Actions.AddLast(recentActions[index]);
             }
         }

@@ -149,12 +149,11 @@ namespace GardaDex.CoreProcessor {
                     // write textfile
                     using(StreamWriter streamWriter = new StreamWriter(stream, _EncodingToUse)) {
                         // write recentActions
-                        foreach (ActionOfElement actionOfElement in recentActions) {
+                        foreach (ActionOfElement recentAction in recentActions) {
                             // write each element texts
                             string[] recentActionTexts = new string[8];
 
                             // write Unknown or Add or Remove or Edit
-                            ActionOfElement recentAction = actionOfElement;
                             switch (recentAction.Type) {
                                 case ActionOfElement.ActionType.Unknown:
                                     recentActionTexts[0] = "UNKNOWN";
