@@ -51,7 +51,7 @@ namespace GardaDex.CoreProcessor.CommonProgram
         {
             try
             {
-                Process.Start(MAILFORMLINK_RELATIVEPATH);
+                Process.Start(ApplicationDirectory + MAILFORMLINK_RELATIVEPATH);
             }
             catch { }
         }
